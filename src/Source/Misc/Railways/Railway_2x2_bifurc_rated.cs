@@ -1,0 +1,196 @@
+using System;
+using UnityEngine;
+using UnityScript.Lang;
+ 
+[System.Serializable]
+public class Railway_2x2_bifurc : Railway {
+	public int tipo_bifurcacion= 1;
+	
+	public GameObject bola;
+	private float ang;
+	private float cx;
+	private float cz;
+	private float ang1;
+	private float ang2;
+	private float cx1;
+	private float cz1;
+	private float cx2;
+	private float cz2;
+	private GameObject palanca;
+	private int MODO_RECTA;
+	private int MODO_CURVA;
+	private int state;
+	private bool hay_tren;
+	private bool animacion;
+	private HighlightPlane high;
+
+	public Railway_2x2_bifurc ()
+	{
+		this.MODO_CURVA = 1;
+		this.state = this.MODO_RECTA;
+	}
+	
+	public override void Start (){
+		ang = transform.rotation.ToEulerAngles ().y;
+		high = (HighlightPlane)transform.parent.parent.transform.Find ("hilight_plane").GetComponent<HighlightPlane> ();
+		GameObject go = null;
+		if ((tipo_bifurcacion == 1)) {
+			cx = transform.position.x - 7.5f * Mathf.Cos (-ang + 0.7853981633974483f + 3.1415926535897931f);
+			cz = transform.position.z - 7.5f * Mathf.Sin (-ang + 0.7853981633974483f + 3.1415926535897931f);
+		} else {
+			if ((tipo_bifurcacion == 2)) {
+				cx = transform.position.x - 7.5f * Mathf.Cos (-ang + 0.7853981633974483f - 1.5707963267948966f);
+				cz = transform.position.z - 7.5f * Mathf.Sin (-ang + 0.7853981633974483f - 1.5707963267948966f);
+			} else {
+				if ((tipo_bifurcacion == 3)) {
+					cx = transform.position.x + (-4.659f * Mathf.Sin (ang) - 0.154f * Mathf.Cos (ang));
+					cz = transform.position.z + (-4.659f * Mathf.Cos (ang) + 0.154f * Mathf.Sin (ang));
+					cx2 = cx - 7.5f * Mathf.Cos (-ang + 0.7853981633974483f + 1.5707963267948966f);
+					cz2 = cz - 7.5f * Mathf.Sin (-ang + 0.7853981633974483f + 1.5707963267948966f);
+					cx = transform.position.x + (0.34132f * Mathf.Sin (ang) - 0.154f * Mathf.Cos (ang));
+					cz = transform.position.z + (0.34132f * Mathf.Cos (ang) + 0.154f * Mathf.Sin (ang));
+					cx1 = cx - 7.5f * Mathf.Cos (-ang + 0.7853981633974483f + 3.1415926535897931f);
+					cz1 = cz - 7.5f * Mathf.Sin (-ang + 0.7853981633974483f + 3.1415926535897931f);
+					ang1 = ang;
+					ang2 = ang + 3.1415926535897931f;
+				}
+			}
+		}
+		if ((tipo_bifurcacion == 3)) {
+			transform.Find ("railways_bifurc_a_01").renderer.active = true;
+			transform.Find ("railways_bifurc_b_01").renderer.active = false;
+			this.state = this.MODO_CURVA;
+		} else {
+			transform.Find ("railways_bifurc_a_01").renderer.active = false;
+			transform.Find ("railways_bifurc_b_01").renderer.active = true;
+		}
+		int x = (int)Mathf.Round (((float)(transform.position.x - 2.5f) / 5));
+		int z = (int)Mathf.Round (((float)(transform.position.z - 2.5f) / 5));
+		float nang = (ang / 1.5707963267948966f);
+		int ni = (int)nang;
+		ni = (ni % 4);
+		ViasIndex.getInstance ().addViaIndex (x, z, (Railway)this);
+		ViasIndex.getInstance ().addViaIndex ((x + 1), z, (Railway)this);
+		ViasIndex.getInstance ().addViaIndex ((x + 1), (z + 1), (Railway)this);
+		ViasIndex.getInstance ().addViaIndex (x, (z + 1), (Railway)this);
+		if ((tipo_bifurcacion == 3)) {
+			if ((ni == 0)) {
+				ViasIndex.getInstance ().addViaIndex (x, (z - 1), (Railway)this);
+				ViasIndex.getInstance ().addViaIndex ((x + 1), (z - 1), (Railway)this);
+			} else {
+				if ((ni == 1)) {
+					ViasIndex.getInstance ().addViaIndex ((x - 1), z, (Railway)this);
+					ViasIndex.getInstance ().addViaIndex ((x - 1), (z + 1), (Railway)this);
+				} else {
+					if ((ni == 2)) {
+						ViasIndex.getInstance ().addViaIndex (x, (z + 2), (Railway)this);
+						ViasIndex.getInstance ().addViaIndex ((x + 1), (z + 2), (Railway)this);
+					} else {
+						if ((ni == 3)) {
+							ViasIndex.getInstance ().addViaIndex ((x + 2), z, (Railway)this);
+							ViasIndex.getInstance ().addViaIndex ((x + 2), (z + 1), (Railway)this);
+						}
+					}
+				}
+			}
+		}
+	}
+	
+	public override void OnTriggerEnterNew (GameObject other){
+		if ((other.tag == "trainpoint")) {
+			hay_tren = true;
+			animacion = true;
+			high.setDisabled ();
+			TrainWheelsMove wm;
+			wm = (TrainWheelsMove)other.GetComponent<TrainWheelsMove> ();
+			if ((tipo_bifurcacion == 3)) {
+				if ((this.state == this.MODO_CURVA)) {
+					wm.setTipoVia (2, transform.rotation * Vector3.right, cx1, cz1, ang1, false);
+				} else {
+					wm.setTipoVia (6, transform.rotation * Vector3.right, cx2, cz2, ang2, false);
+				}
+			} else {
+				if ((this.state == this.MODO_CURVA)) {
+					int tipo = 2;
+					if ((tipo_bifurcacion == 2)) {
+						tipo = 6;
+					}
+					wm.setTipoVia (tipo, transform.rotation * Vector3.right, cx, cz, ang, false);
+				} else {
+					float x = 0;
+					float y = 0;
+					if ((tipo_bifurcacion == 1)) {
+						x = cx - Mathf.Cos (-ang) * 5 - 7.85f * Mathf.Sin (ang);
+						y = cz - Mathf.Sin (-ang) * 5 - 7.85f * Mathf.Cos (ang);
+					} else {
+						x = cx - Mathf.Cos (3.1415926535897931f - ang) * 5 - 7.85f * Mathf.Sin (ang);
+						y = cz - Mathf.Sin (3.1415926535897931f - ang) * 5 - 7.85f * Mathf.Cos (ang);
+					}
+					wm.setTipoVia (4, transform.rotation * Vector3.right, x, y, ang, false);
+				}
+			}
+		}
+	}
+	
+	public override void OnTriggerExitNew (GameObject other){
+		if ((other.tag == "trainpoint")) {
+			hay_tren = false;
+			TrainWheelsMove wm;
+			wm = (TrainWheelsMove)other.GetComponent<TrainWheelsMove> ();
+			wm.setTipoVia (0, transform.rotation * Vector3.right, cx, cz, ang, false);
+		}
+	}
+	
+	public override void FixedUpdate (){
+		if ((animacion && !((((bool)transform.parent.animation.isPlaying) || ((bool)palanca.animation.isPlaying) || (hay_tren))))) {
+			high.setEnabled ();
+			animacion = false;
+		}
+	}
+
+	public override void OnMouseUp ()
+	{
+		changeState ();
+	}
+
+	public override void changeState ()
+	{
+		if ((((bool)transform.parent.animation.isPlaying) || ((bool)palanca.animation.isPlaying) || (hay_tren))) {
+			high.setError ();
+		} else {
+			WorldUpdater.num_clicks += (int)1;
+			high.setClick ();
+			animacion = true;
+			int estado = 0;
+			if ((this.state == this.MODO_RECTA)) {
+				estado = 1;
+			} else {
+				estado = 2;
+			}
+			if ((tipo_bifurcacion == 3)) {
+				if ((this.state == this.MODO_CURVA)) {
+					transform.parent.animation.Play ("izq_der");
+				} else {
+					transform.parent.animation.Play ("der_izq");
+				}
+			} else {
+				transform.parent.animation.Play ((tipo_bifurcacion + "direccio" + estado));
+			}
+			palanca.animation.Play (("lever_0" + estado));
+			if ((this.state == this.MODO_RECTA)) {
+				this.state = this.MODO_CURVA;
+				transform.Find ("railways_bifurc_a_01").renderer.active = true;
+				transform.Find ("railways_bifurc_b_01").renderer.active = false;
+			} else {
+				this.state = this.MODO_RECTA;
+				transform.Find ("railways_bifurc_a_01").renderer.active = false;
+				transform.Find ("railways_bifurc_b_01").renderer.active = true;
+			}
+		}
+	}
+	
+	public override void setPalanca (GameObject pal)
+	{
+		palanca = pal;
+	}
+}

@@ -1,0 +1,39 @@
+using System;
+using UnityEngine;
+using UnityScript.Lang;
+ 
+[System.Serializable]
+public class Railway_2x2_curve : Railway {
+	public float ang;
+	public float cx;
+	public float cz;
+
+	public override void Start ()
+	{
+		ang = transform.rotation.ToEulerAngles ().y;
+		cx = transform.position.x - 7.5f * Mathf.Cos (-ang + 0.7853981633974483f + 3.1415926535897931f);
+		cz = transform.position.z - 7.5f * Mathf.Sin (-ang + 0.7853981633974483f + 3.1415926535897931f);
+		int x = (int)Mathf.Round (((float)(transform.position.x - 2.5f) / 5));
+		int z = (int)Mathf.Round (((float)(transform.position.z - 2.5f) / 5));
+		ViasIndex.getInstance ().addViaIndex (x, z, (Railway)this);
+		ViasIndex.getInstance ().addViaIndex ((x + 1), z, (Railway)this);
+		ViasIndex.getInstance ().addViaIndex ((x + 1), (z + 1), (Railway)this);
+		ViasIndex.getInstance ().addViaIndex (x, (z + 1), (Railway)this);
+	}
+	
+	public override void OnTriggerEnterNew (GameObject other){
+		if ((other.tag == "trainpoint")) {
+			TrainWheelsMove wm;
+			wm = (TrainWheelsMove)other.GetComponent<TrainWheelsMove> ();
+			wm.setTipoVia (2, transform.rotation * Vector3.right, cx, cz, ang, false);
+		}
+	}
+	
+	public override void OnTriggerExitNew (GameObject other){
+		if ((other.tag == "trainpoint")) {
+			TrainWheelsMove wm;
+			wm = (TrainWheelsMove)other.GetComponent<TrainWheelsMove> ();
+			wm.setTipoVia (0, transform.rotation * Vector3.right, cx, cz, ang, false);
+		}
+	}
+}

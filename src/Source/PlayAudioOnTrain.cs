@@ -1,0 +1,17 @@
+using System;
+using UnityEngine;
+using UnityScript.Lang;
+ 
+[System.Serializable]
+public class PlayAudioOnTrain : MonoBehaviour {
+	public override void OnTriggerEnter (Collider other)
+	{
+		if (other.tag == "Player") {
+			TrainMovement movementscript;
+			movementscript = (TrainMovement)other.GetComponent<TrainMovement> ();
+			if (!(movementscript.is_wagon)) {
+				audio.Play ();
+			}
+		}
+	}
+}

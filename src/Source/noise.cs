@@ -1,0 +1,54 @@
+using System;
+using UnityEngine;
+using UnityScript.Lang;
+ 
+[System.Serializable]
+public class NoiseMovement : MonoBehaviour {
+	public bool useNoiseInPosition;
+	private bool usedNoiseInPositionInLastFrame;
+	public float noiseAmplitude= 2.0f;
+	public float noiseOscillationSpeed= 1.0f;
+	private Perlin noise;
+	private Vector3 initPosition;
+	private float timeNoise;
+
+	
+	public override void Start (){
+		initPosition = transform.position;
+		noise = new Perlin ();
+	}
+	
+	public override void Update (){
+		timeNoise -= Time.deltaTime;
+		if (!(timeNoise > 0)) {
+			StartNoise (false);
+		}
+		
+		if ((useNoiseInPosition && !(usedNoiseInPositionInLastFrame))) {
+			initPosition = transform.position;
+		} else {
+			if ((!(useNoiseInPosition) && usedNoiseInPositionInLastFrame)) {
+				transform.position = initPosition;
+			}
+		}
+		usedNoiseInPositionInLastFrame = useNoiseInPosition;
+		if (useNoiseInPosition) {
+			Vector3 offsetNoise = new Vector3 ();
+			float tx = ((Time.time * noiseOscillationSpeed) * (float)0.1365143);
+			float ty = ((Time.time * noiseOscillationSpeed) * (float)1.21688);
+			float tz = ((Time.time * noiseOscillationSpeed) * (float)2.5564);
+			offsetNoise.x = noise.Noise ((tx + transform.position.x), (tx + transform.position.y), (tx + transform.position.y));
+			offsetNoise.y = noise.Noise ((ty + transform.position.x), (ty + transform.position.y), (ty + transform.position.y));
+			offsetNoise.z = noise.Noise ((tz + transform.position.x), (tz + transform.position.y), (tz + transform.position.y));
+			offsetNoise = (offsetNoise * noiseAmplitude);
+			transform.position = (initPosition + offsetNoise);
+		}
+	}
+	
+	public virtual void StartNoise (bool value){
+		useNoiseInPosition = value;
+		if (useNoiseInPosition) {
+			timeNoise = (int)1;
+		}
+	}
+}
