@@ -974,7 +974,7 @@ public class MainMenu : MonoBehaviour {
 		} else {
 			currentLevel++;
 			var n = countEarnedStars();
-			if (LevelSelection.LevelStarsNeeded[currentWorld][currentLevel] > n) Application.LoadLevel(0);
+			if (LevelSelection.LevelStarsNeeded[currentWorld][currentLevel-1] > n) Application.LoadLevel(0);
 			else loadLevel();
 		}
 		
