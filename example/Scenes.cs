@@ -91,12 +91,15 @@ public static class Scenes
         bell.AddComponent<PlayAudioOnTrain>();
     }
 
-    // A yellow train crosses a road: the level crossing's barrier holds the cars back while it passes.
+    // A yellow train crosses a road: the level crossing's barrier holds the cars back while it passes. The road turns north.
     static void Level4()
     {
         Camera(5, 0, 1, "");
         var road = new GameObject[6];
-        for (int i = 0; i < road.Length; i++) road[i] = Obj("road", -22.5f + 10 * i, 0, 2.5f).AddComponent<Road_01>().gameObject;
+        for (int i = 0; i < road.Length; i++) road[i] = Obj("road", -32.5f + 10 * i, 0, 2.5f).AddComponent<Road_01>().gameObject;
+        Obj("road", 29.57f, 0, 5.55f).AddComponent<Road_curve>();
+        Obj("road", 32.62f, 0, 17.5f, 90).AddComponent<Road_01>();
+        Obj("road", 32.62f, 0, 27.5f, 90).AddComponent<Road_01>();
         var barrier = Obj("level crossing", 14, 0, 9);
         Box(barrier, new Vector3(4, 3, 4), false);
         Highlight(barrier);
@@ -108,16 +111,17 @@ public static class Scenes
             anim.AddClip("barrier_up", 1);
         }
         var b = barrier.AddComponent<Barrier>();
-        b.tramo1 = road[1];
-        b.tramo2 = road[2];
-        b.tramo3 = road[4];
+        b.tramo1 = road[2];
+        b.tramo2 = road[3];
+        b.tramo3 = road[5];
         b.greenlight_clip = Clip("green light");
         Line(10, -25, 10, 15);
         End(10, 20, 90, 4);
         Train(4, 10, -18, 0, false);
-        Car("car", -12, 0.3f, 90, 5);
-        Car("car", -20, 0.3f, 90, 8);
-        Car("car", 30, 4.7f, 270, 5);
+        Car("car", -10, 0.3f, 90, 5);
+        Car("fast car", -30, 0.3f, 90, 12);
+        Car("car", 30.52f, 20, 180, 5);
+        Car("broken-down car", 34.82f, 20, 0, 0);
     }
 
     static GameObject Obj(string name, float x, float y, float z, float rot = 0, GameObject parent = null)
@@ -310,8 +314,8 @@ public static class Scenes
         movement.pinturas = new[] { new Material { name = "red paint" }, new Material { name = "blue paint" } };
         Obj("contact_shadow", x, z, car);
         var bumper = Obj("parachoques", x, z, car);
-        bumper.transform.localPosition = new Vector3(0, -3, 0);
-        Box(bumper, new Vector3(1.5f, 2, 1), true).center = Vector3.zero;
+        bumper.transform.localPosition = new Vector3(0, -2.25f, 0);
+        Box(bumper, new Vector3(1.5f, 1, 1), true).center = Vector3.zero;
         bumper.AddComponent<Parachoques>();
         Wheel<CarWheelsMove>(car, "TrainPointDel", new Vector3(0, -1.2f, 0)).tipo_rueda = 0;
         Wheel<CarWheelsMove>(car, "TrainPointTras", new Vector3(0, 1.2f, 0)).tipo_rueda = 1;

@@ -125,8 +125,9 @@ public class TrainMovement : MonoBehaviour
 		
 		Collider other = collision.collider;
 		
-		if(other.tag=="Player"){
-			other.GetComponent<TrainMovement>().descarrilar();
+		//contra otro tren o un coche
+		if(other.tag=="Player" || other.tag=="car"){
+			other.SendMessage("descarrilar");
 			descarrilar();
 		}
 		
