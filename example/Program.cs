@@ -77,7 +77,8 @@ public static class Program
             var signal = o.GetComponent<Semaforo>();
             if (signal) s += signal.cerrado ? " stop" : " go";
             var anim = o.GetComponent<Animation>();
-            if (anim && anim.isPlaying) s += " playing";
+            if (anim) foreach (AnimationState state in anim) if (state.enabled) s += string.Format(" playing {0} {1:0.00}", state.name, state.normalizedTime);
+            if (r && r.material.GetTexture("_MainTex")) s += " uv " + r.material.GetTextureOffset("_MainTex");
             if (o.GetComponent<WorldUpdater>()) s += " clicks " + WorldUpdater.num_clicks;
             Console.WriteLine(s);
         }

@@ -85,7 +85,8 @@ namespace UnityEngine
     {
         public string name;
         public float length, time;
-        internal bool playing, loop;
+        public bool enabled;
+        internal bool loop;
         internal string message;
         public float normalizedTime { get { return time / length; } set { time = value * length; } }
         internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
@@ -101,7 +102,7 @@ namespace UnityEngine
             states.Add(new AnimationState { name = name, length = length, loop = loop, message = message });
         }
 
-        public bool isPlaying { get { return states.Any(s => s.playing); } }
+        public bool isPlaying { get { return states.Any(s => s.enabled); } }
         public bool Play() { return states.Count > 0 && Play(states[0].name); }
 
         public bool Play(string name)
@@ -109,21 +110,21 @@ namespace UnityEngine
             var state = states.FirstOrDefault(s => s.name == name);
             if (state == null) return false;
             Stop();
-            state.playing = true;
+            state.enabled = true;
             if (state.message != null) SendMessage(state.message);
             return true;
         }
 
-        public void Stop() { foreach (var s in states) { s.playing = false; s.time = 0; } }
+        public void Stop() { foreach (var s in states) { s.enabled = false; s.time = 0; } }
 
         internal void Step(float dt)
         {
-            foreach (var s in states.Where(s => s.playing))
+            foreach (var s in states.Where(s => s.enabled))
             {
                 s.time += dt;
                 if (s.time < s.length) continue;
                 if (s.loop) s.time %= s.length;
-                else s.playing = false;
+                else s.enabled = false;
             }
         }
 
@@ -190,22 +191,30 @@ namespace UnityEngine
         }
     }
 
-    // A download from a file:// address, or an http:// one on this machine; it arrives over several frames.
+    // A download from a file:// address, or an http:// one on this machine: it arrives over a couple of seconds,
+    // and is done a moment after all has arrived.
     public class WWW : IDisposable
     {
         static readonly List<WWW> downloads = new List<WWW>();
         readonly Task<byte[]> task;
+        float received;
         public bool isDone;
-        public float progress;
         public string error;
         public byte[] bytes;
 
         public WWW(string url)
         {
-            task = url.StartsWith("file://") ? Task.Run(() => File.ReadAllBytes(url.Substring(7))) : new HttpClient().GetByteArrayAsync(url);
+            task = url.StartsWith("file://") ? Read(url.Substring(7)) : new HttpClient().GetByteArrayAsync(url);
             downloads.Add(this);
         }
 
+        static Task<byte[]> Read(string path)
+        {
+            try { return Task.FromResult(File.ReadAllBytes(path)); }
+            catch (Exception e) { return Task.FromException<byte[]>(e); }
+        }
+
+        public float progress { get { return Math.Min(1, received); } }
         public Texture2D texture { get { return Texture2D.FromPng("", bytes ?? new byte[0]); } }
         public AssetBundle assetBundle { get { return error == null && isDone ? new AssetBundle() : null; } }
 
@@ -216,8 +225,8 @@ namespace UnityEngine
                 if (!w.task.IsCompleted) continue;
                 if (w.task.IsFaulted) w.error = w.task.Exception.InnerException.Message;
                 else w.bytes = w.task.Result;
-                if (w.error != null || w.progress >= 1) { w.isDone = true; downloads.Remove(w); }
-                else w.progress = Math.Min(1, w.progress + 0.02f);
+                w.received += 0.02f;
+                if (w.error != null || w.received >= 1.2f) { w.isDone = true; downloads.Remove(w); }
             }
         }
 
