@@ -167,7 +167,7 @@ public class MenuTests
     [Fact]
     public void OnAndroidTheBackKeyStepsBackAndAsksBeforeLeaving()
     {
-        var output = new Game().Run(Eras + "key Escape\nwait 1.2\nscreen\nkey Escape\nwait 0.2\nscreen\n" + No + "wait 0.2\nscreen\nkey Escape\nwait 0.2\n" + Yes, "--android");
+        var output = new Game().Run(Eras + "key Escape\nwait 1.2\nscreen\nkey Escape\nwait 0.2\nscreen\n" + No + "wait 0.2\nscreen\nkey Escape\nwait 0.2\n" + Yes + "wait 0.1\n", "--android");
         var screens = output.Split("\nscreen ");
         Assert.Contains("playbg", screens[1]);
         Assert.Contains("Are you sure you want to leave this game?", screens[2]);
