@@ -19,6 +19,7 @@ public class Game
     public const string Eras = Menu + Play + "wait 1.2\n", Steam = Eras + "click 400 240\nwait 3\n";
     public const string Ready = "click 240 48\n", TutorialPlay = "click 400 376\n", Pause = "click 64 64\n";
     public const string Next = "click 560 328\n", Levels = "click 240 328\n", Restart = "click 400 328\n";
+    public const string Level1 = Steam + "click 90 90\nwait 5\n" + TutorialPlay + Ready, Switch1 = "click 491 210\n";
 
     class Start : AssemblyLoadContext
     {
@@ -57,6 +58,12 @@ public class Game
     public static string Last(string output, string command = "screen")
     {
         return output.Substring(output.LastIndexOf("\n" + command + " ") + 1);
+    }
+
+    // The line of a screen or scene that starts with these words.
+    public static string Line(string text, string start)
+    {
+        return text.Split('\n').FirstOrDefault(l => l.TrimStart().StartsWith(start)) ?? "";
     }
 
     public string Saved(string key)
