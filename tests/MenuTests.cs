@@ -132,7 +132,7 @@ public class MenuTests
     {
         var game = new Game();
         game.Save("LevelComplete_0_1\t2", "LevelComplete_0_2\t2");
-        Assert.Contains("OpenURL market://details?id=com.studio.traincrisislite", game.Run(Menu + "click 672 341\n", "--lite"));
+        Assert.Contains("OpenURL market://details?id=com.studio.traincrisis\n", game.Run(Menu + "click 672 341\n", "--lite"));
         Assert.Contains("button 278,30 120x120 levelblockbg", Last(game.Run(Steam + "screen\n", "--lite")));
 
         var poor = game.Run(Steam + "click 338 90\nwait 1\nscreen\nclick 400 300\n", "--lite --android");

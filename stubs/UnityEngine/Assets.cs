@@ -142,9 +142,8 @@ namespace UnityEngine
     public class AudioSource : Component
     {
         public AudioClip clip;
-        public bool isPlaying;
 
-        public void Play() { isPlaying = true; AudioListener.Hear(clip); }
+        public void Play() { AudioListener.Hear(clip); }
         public void Play(ulong delay) { Play(); }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { AudioListener.Hear(clip); }
     }

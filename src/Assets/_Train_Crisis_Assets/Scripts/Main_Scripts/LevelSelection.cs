@@ -17,9 +17,9 @@ public class LevelSelection {
 	public static int[][] LevelNumbers = {new int[] {1, 2, 3, 4}, new int[] {1}, new int[0]};
 	public static int[][] LevelStarsNeeded = {new int[] {0, 0, 0, 4}, new int[] {0}, new int[0]};
 	
+	// The full game's page in the store of this edition.
 	public static string getUrlCurrent() {
 		if (isAmazon) return "http://www.amazon.com/gp/mas/dl/android?p=com.studio.traincrisis";
-		if (isLite) return "market://details?id=com.studio.traincrisislite";
 		return "market://details?id=com.studio.traincrisis";
 	}
 	
