@@ -18,7 +18,14 @@ public static class Program
             else start = arg;
         }
         Scenes.Register();
-        Player.Load(int.TryParse(start, out int index) ? index : Player.SceneIndex(start));
+        int index;
+        if (!int.TryParse(start, out index)) index = Player.SceneIndex(start);
+        if (index < 0)
+        {
+            Console.WriteLine("no scene is named " + start);
+            return;
+        }
+        Player.Load(index);
         Player.Frame();
         string line;
         while ((line = Console.ReadLine()) != null) Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));

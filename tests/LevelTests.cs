@@ -28,14 +28,15 @@ public class LevelTests
     public void PauseResumesRestartsOrGoesBackToTheLevels()
     {
         var output = new Game().Run(Level1 + "wait 1\n" + Pause + "wait 1\nscreen\nscene\nwait 1\nscene\n" + Next + "wait 1\nscene\n"
-            + Pause + Restart + "wait 0.2\nscreen\n" + TutorialPlay + Ready + "wait 1\n" + Pause + Levels + "wait 0.2\nscreen\n");
+            + Pause + Restart + "wait 0.2\nscreen\n" + TutorialPlay + Ready + "wait 0.5\n" + Switch1 + "wait 11\nscreen\n");
         var scenes = output.Split("\nscene ");
         Assert.Contains("Paused", scenes[0]);
         Assert.Equal(Line(scenes[1], "red train ("), Line(scenes[2], "red train ("));
         Assert.NotEqual(Line(scenes[2], "red train ("), Line(scenes[3], "red train ("));
         var screens = output.Split("\nscreen ");
         Assert.Contains("Click the switch", screens[^2]);
-        Assert.StartsWith("screen MainMenu", Last(output));
+        Assert.Contains("Level complete!", screens[^1]);
+        Assert.StartsWith("screen MainMenu", Last(new Game().Run(Level1 + "wait 1\n" + Pause + Levels + "wait 0.2\nscreen\n")));
     }
 
     [Fact]

@@ -42,6 +42,7 @@ namespace UnityEngine
                 foreach (Transform child in go.transform.children.ToArray()) Destroy(child.gameObject);
                 Player.objects.Remove(go);
                 if (go.transform.parent) go.transform.parent.children.Remove(go.transform);
+                go.Gone();
             }
             o.destroyed = true;
         }
@@ -72,6 +73,13 @@ namespace UnityEngine
             c.gameObject = this;
             components.Add(c);
             return c;
+        }
+
+        // A destroyed object's components are destroyed with it.
+        internal void Gone()
+        {
+            destroyed = true;
+            foreach (var c in components) c.destroyed = true;
         }
 
         public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }

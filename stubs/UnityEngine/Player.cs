@@ -34,7 +34,7 @@ namespace UnityEngine
 
         public static void Load(int index)
         {
-            foreach (var o in objects.ToArray()) o.destroyed = true;
+            foreach (var o in objects.ToArray()) o.Gone();
             objects.Clear();
             coroutines.Clear();
             Physics.contacts.Clear();
