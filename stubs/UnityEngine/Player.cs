@@ -45,9 +45,9 @@ namespace UnityEngine
 
         static IEnumerable<MonoBehaviour> Scripts() { return Objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToArray(); }
 
-        internal static void Send(string message, object arg = null)
+        static void Send(string message)
         {
-            foreach (var s in Scripts()) if (!s.destroyed) s.Message(message, arg);
+            foreach (var s in Scripts()) if (!s.destroyed) s.Message(message);
         }
 
         internal static void StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -77,7 +77,10 @@ namespace UnityEngine
             Time.deltaTime = dt * Time.timeScale;
             Send("Update");
             foreach (var c in coroutines.ToArray())
-                if (!c.owner || (!(c.routine.Current is WWW w) || w.isDone) && !c.routine.MoveNext()) coroutines.Remove(c);
+            {
+                bool waiting = c.routine.Current is WWW w && !w.isDone;
+                if (!c.owner || !waiting && !c.routine.MoveNext()) coroutines.Remove(c);
+            }
             foreach (var a in Objects.SelectMany(o => o.components.OfType<Animation>()).ToArray()) a.Step(Time.deltaTime);
 
             if (!Input.mouseButton && Input.lastButton)
