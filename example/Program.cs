@@ -25,10 +25,18 @@ public static class Program
             Console.WriteLine("no scene is named " + start);
             return;
         }
+        // A level named at the start is the era's level that the level selection would have chosen.
+        for (int w = 0; w < LevelSelection.LevelPath.Length; w++)
+            for (int i = 0; i < LevelSelection.LevelNumbers[w].Length; i++)
+                if (start == LevelSelection.LevelPath[w] + LevelSelection.LevelNumbers[w][i].ToString("00"))
+                {
+                    MainMenu.currentWorld = w;
+                    MainMenu.currentLevel = i + 1;
+                }
         Player.Load(index);
         Player.Frame();
         string line;
-        while ((line = Console.ReadLine()) != null) Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+        while (!Player.quit && (line = Console.ReadLine()) != null) Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
         PlayerPrefs.Save();
     }
 

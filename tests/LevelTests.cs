@@ -40,6 +40,13 @@ public class LevelTests
     }
 
     [Fact]
+    public void ALevelNamedAtTheStartRestartsAndGoesOnAsFromTheLevelSelection()
+    {
+        Assert.Contains("Ready?", Last(new Game().Run(Ready + "wait 1\n" + Pause + "wait 1\n" + Restart + "wait 0.2\nscreen\n", "Steam_03")));
+        Assert.StartsWith("screen Steam_03", Last(new Game().Run(WinLevel2 + Next + "wait 0.2\nscreen\n", "Steam_02")));
+    }
+
+    [Fact]
     public void AWinShowsLevelCompleteWithItsStarsAndStoresThem()
     {
         var game = new Game();

@@ -15,6 +15,7 @@ namespace UnityEngine
         static readonly List<(MonoBehaviour owner, IEnumerator routine)> coroutines = new List<(MonoBehaviour, IEnumerator)>();
         static int? pending;
         static float fixedTime;
+        public static bool quit;
 
         public static IEnumerable<GameObject> Objects { get { return objects.Where(o => o.active); } }
 
@@ -55,8 +56,10 @@ namespace UnityEngine
             if (routine.MoveNext()) coroutines.Add((owner, routine));
         }
 
+        // After the frame that quits the game, there are no more.
         public static void Frame()
         {
+            if (quit) return;
             float dt = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
             Time.realtimeSinceStartup += dt;
             WWW.Step();
@@ -130,7 +133,7 @@ namespace UnityEngine
             else Player.Request(index);
         }
 
-        public static void Quit() { Console.WriteLine("Application.Quit"); }
+        public static void Quit() { Console.WriteLine("Application.Quit"); Player.quit = true; }
         public static void OpenURL(string url) { Console.WriteLine("Application.OpenURL " + url); }
     }
 
