@@ -42,22 +42,31 @@ public static class Program
 
     static void Run(string[] c)
     {
-        float x = 0, y = 0, seconds;
+        float x = 0, y = 0, seconds = 0;
         bool point = c.Length == 3 && float.TryParse(c[1], out x) && float.TryParse(c[2], out y);
         if (point) Input.mousePosition = new Vector3(x, Screen.height - y, 0);
         string command = c.Length > 0 ? c[0] : "";
-        if (command == "wait" && c.Length == 2 && float.TryParse(c[1], out seconds))
-            for (int n = (int)Math.Round(seconds * Application.targetFrameRate); n > 0; n--) Player.Frame();
+        if (command == "wait" && c.Length == 2 && float.TryParse(c[1], out seconds)) Wait(seconds);
         else if (command == "click" && point) Frames(() => Input.mouseButton = true, () => Input.mouseButton = false);
         else if (command == "press" && point) Frames(() => Input.mouseButton = true);
         else if (command == "move" && point) Frames(() => { });
         else if (command == "release" && point) Frames(() => Input.mouseButton = false);
         else if (command == "touch" && point)
             Frames(() => Input.touches.Add(new Touch { position = Input.mousePosition, phase = TouchPhase.Began }), () => Input.touches.Clear());
-        else if (command == "key" && c.Length == 2 && Enum.TryParse(c[1], out KeyCode key)) Frames(() => Input.keys.Add(key), () => Input.keys.Clear());
+        else if (command == "key" && (c.Length == 2 || c.Length == 3 && float.TryParse(c[2], out seconds)) && Enum.TryParse(c[1], out KeyCode key))
+        {
+            Input.keys.Add(key);
+            Wait(Math.Max(seconds, 1f / Application.targetFrameRate));
+            Frames(() => Input.keys.Clear());
+        }
         else if (command == "screen") PrintScreen();
         else if (command == "scene") PrintScene();
         else Console.WriteLine("can't read: " + string.Join(" ", c));
+    }
+
+    static void Wait(float seconds)
+    {
+        for (int n = (int)Math.Round(seconds * Application.targetFrameRate); n > 0; n--) Player.Frame();
     }
 
     // Each change of input lasts one frame.

@@ -101,7 +101,7 @@ public static class Scenes
         Obj("road", 32.62f, 0, 17.5f, 90).AddComponent<Road_01>();
         Obj("road", 32.62f, 0, 27.5f, 90).AddComponent<Road_01>();
         var barrier = Obj("level crossing", 14, 0, 9);
-        Box(barrier, new Vector3(4, 3, 4), false);
+        Box(barrier, new Vector3(4, 3, 4), false, Clickable);
         Highlight(barrier);
         foreach (var dummy in new[] { "dummy_01", "dummy_02" })
         {
@@ -135,8 +135,12 @@ public static class Scenes
 
     static GameObject Obj(string name, float x, float z, GameObject parent) { return Obj(name, x, 0, z, 0, parent); }
 
-    static Collider Box(GameObject go, Vector3 size, bool trigger)
+    // The layer of what the player clicks: a tap on the phone looks for it alone.
+    const int Clickable = 9;
+
+    static Collider Box(GameObject go, Vector3 size, bool trigger, int layer = 0)
     {
+        go.layer = layer;
         var box = go.AddComponent<Collider>();
         box.size = size;
         box.center = new Vector3(0, size.y / 2, 0);
@@ -196,7 +200,7 @@ public static class Scenes
     static void Switch(float x, float z, float rot, float lx, float lz)
     {
         var root = Obj("switch", x, 0, z, rot);
-        Box(root, new Vector3(10, 3, 10), false);
+        Box(root, new Vector3(10, 3, 10), false, Clickable);
         root.AddComponent<BifurcClicker>();
         Highlight(root);
         var arrow = Obj("Railway_2x2_bifurc_arrow_02", x, 0, z, rot, root);
@@ -208,7 +212,7 @@ public static class Scenes
         Obj("railways_bifurc_b_01", x, z, rail).AddComponent<Renderer>();
         rail.AddComponent<Railway_2x2_bifurc>();
         var lever = Obj("lever", lx, 0, lz);
-        Box(lever, new Vector3(2, 3, 2), false);
+        Box(lever, new Vector3(2, 3, 2), false, Clickable);
         lever.AddComponent<Agulles>().bifurcacion = root;
         anim = lever.AddComponent<Animation>();
         anim.AddClip("lever_01", 0.5f);
@@ -249,7 +253,7 @@ public static class Scenes
     static GameObject Platform(string name, float x, float z)
     {
         var go = Obj(name, x, 0, z);
-        Box(go, new Vector3(15, 6, 6), true);
+        Box(go, new Vector3(15, 6, 6), true, Clickable);
         for (int i = -1; i <= 1; i++) Rail(x + 5 * i, z, 0, go).tag = "via";
         Highlight(go);
         return go;
@@ -283,7 +287,7 @@ public static class Scenes
     static void Signal(string name, float x, float z, float rot)
     {
         var signal = Obj(name, x, 0, z, rot);
-        Box(Rail(x, z, rot, signal).gameObject, new Vector3(5, 3, 5), false);
+        Box(Rail(x, z, rot, signal).gameObject, new Vector3(5, 3, 5), false, Clickable);
         Highlight(signal);
         signal.AddComponent<Semaforo>();
     }
@@ -328,7 +332,7 @@ public class Cutscene : MonoBehaviour
     public bool final;
     float start;
 
-    public override void Start() { start = Time.realtimeSinceStartup; }
+    void Start() { start = Time.realtimeSinceStartup; }
 
     void OnGUI()
     {

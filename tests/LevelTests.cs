@@ -55,6 +55,9 @@ public class LevelTests
         Assert.Equal(3, Last(output).Split(" star").Length - 1);
         Assert.Equal("4", game.Saved("LevelComplete_0_1"));
         Assert.StartsWith("screen Steam_02", Last(game.Run(Level1 + "wait 0.5\n" + Switch1 + "wait 11\n" + Next + "wait 0.2\nscreen\n")));
+
+        game.Run(Level1 + "wait 0.5\n" + Switch1 + "wait 1\n" + Switch1 + "wait 1\n" + Switch1 + "wait 11\n");
+        Assert.Equal("4", game.Saved("LevelComplete_0_1"));
     }
 
     [Fact]
@@ -81,6 +84,10 @@ public class LevelTests
         Assert.StartsWith("screen Steam_02", Last(output));
         Assert.Equal("2", game.Saved("NumberSkipsLeft"));
         Assert.Equal("1", game.Saved("LevelComplete_0_1"));
+
+        game.Save("LevelComplete_0_1\t3");
+        game.Run(Level1 + "wait 12\n" + Next + "wait 0.2\n");
+        Assert.Equal("3", game.Saved("LevelComplete_0_1"));
 
         game.Save("NumberSkipsLeft\t0");
         Assert.DoesNotContain("Skip level", Last(game.Run(Level1 + "wait 12\nscreen\n")));
@@ -140,6 +147,10 @@ public class LevelTests
         Assert.Contains("railways_bifurc_b_01", scenes[3]);
         Assert.Contains("clicks 2", scenes[4]);
         Assert.Contains("red", Line(scenes[4], "hilight_plane (17.5"));
+
+        var rear = Last(new Game().Run(TutorialPlay + Ready + "wait 0.5\n" + Switch1 + "wait 8\n" + Switch1 + "wait 0.1\nscene\n", "Steam_01"), "scene");
+        Assert.Contains("clicks 1", rear);
+        Assert.Contains("red", Line(rear, "hilight_plane (17.5"));
     }
 
     [Fact]
@@ -167,7 +178,7 @@ public class LevelTests
         Assert.Contains("speed 0.0", Line(scenes[1], "green train ("));
         Assert.Contains("playing coins", Line(scenes[1], "coin ("));
         var screens = output.Split("\nscreen ");
-        Assert.Contains("sound Rail banco", screens[2]);
+        Assert.Contains("sound Rail banco", screens[1]);
         Assert.Contains("300/100", screens[2]);
         Assert.Contains("clicks 1", scenes[2]);
         Assert.DoesNotContain("speed 0.0", Line(scenes[2], "green train ("));

@@ -167,13 +167,17 @@ public class MenuTests
     [Fact]
     public void OnAndroidTheBackKeyStepsBackAndAsksBeforeLeaving()
     {
-        var output = new Game().Run(Eras + "key Escape\nwait 1.2\nscreen\nkey Escape\nwait 0.2\nscreen\n" + No + "wait 0.2\nscreen\nkey Escape\nwait 0.2\n" + Yes + "wait 0.1\nscreen\n", "--android");
+        var output = new Game().Run(Eras + "key Escape\nwait 1.2\nscreen\nkey Escape 0.3\nwait 0.2\nscreen\n" + No + "wait 0.2\nscreen\nkey Escape\nwait 0.2\n" + Yes + "wait 0.1\nscreen\n", "--android");
         var screens = output.Split("\nscreen ");
         Assert.Contains("playbg", screens[1]);
         Assert.Contains("Are you sure you want to leave this game?", screens[2]);
         Assert.DoesNotContain("Are you sure", screens[3]);
         Assert.EndsWith("Application.Quit\n", screens[3]);
         Assert.Equal(output.IndexOf("Application.Quit"), output.LastIndexOf("Application.Quit"));
+
+        var level = new Game().Run(TutorialPlay + Ready + "key Escape 0.3\nwait 0.2\nscreen\nkey Escape\nwait 0.2\nscreen\n", "Steam_01 --android");
+        Assert.Contains("Paused", level.Split("\nscreen ")[1]);
+        Assert.StartsWith("screen MainMenu", Last(level));
     }
 
     const string Level3 = Ready + "wait 6\nclick 254 204\nclick 436 204\nwait 12\n";

@@ -5,19 +5,19 @@ using UnityEngine;
 public class Parachoques : MonoBehaviour {
 	public bool chocando;
 
-	public override void Start ()
+	public virtual void Start ()
 	{
 		this.chocando = false;
 	}
 
-	public override void OnTriggerEnter (Collider other)
+	public virtual void OnTriggerEnter (Collider other)
 	{
 		if (other.tag == "car") {
 			this.chocando = true;
 		}
 	}
 
-	public override void OnTriggerExit (Collider other)
+	public virtual void OnTriggerExit (Collider other)
 	{
 		if (other.tag == "car") {
 			this.chocando = false;

@@ -4,7 +4,7 @@ using UnityScript.Lang;
  
 [System.Serializable]
 public class PlayAudioOnTrain : MonoBehaviour {
-	public override void OnTriggerEnter (Collider other)
+	public virtual void OnTriggerEnter (Collider other)
 	{
 		if (other.tag == "Player") {
 			TrainMovement movementscript;

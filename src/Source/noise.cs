@@ -13,12 +13,12 @@ public class NoiseMovement : MonoBehaviour {
 	private float timeNoise;
 
 	
-	public override void Start (){
+	public virtual void Start (){
 		initPosition = transform.position;
 		noise = new Perlin ();
 	}
 	
-	public override void Update (){
+	public virtual void Update (){
 		timeNoise -= Time.deltaTime;
 		if (!(timeNoise > 0)) {
 			StartNoise (false);
@@ -37,9 +37,9 @@ public class NoiseMovement : MonoBehaviour {
 			float tx = ((Time.time * noiseOscillationSpeed) * (float)0.1365143);
 			float ty = ((Time.time * noiseOscillationSpeed) * (float)1.21688);
 			float tz = ((Time.time * noiseOscillationSpeed) * (float)2.5564);
-			offsetNoise.x = noise.Noise ((tx + transform.position.x), (tx + transform.position.y), (tx + transform.position.y));
-			offsetNoise.y = noise.Noise ((ty + transform.position.x), (ty + transform.position.y), (ty + transform.position.y));
-			offsetNoise.z = noise.Noise ((tz + transform.position.x), (tz + transform.position.y), (tz + transform.position.y));
+			offsetNoise.x = noise.Noise ((tx + transform.position.x), (tx + transform.position.y), (tx + transform.position.z));
+			offsetNoise.y = noise.Noise ((ty + transform.position.x), (ty + transform.position.y), (ty + transform.position.z));
+			offsetNoise.z = noise.Noise ((tz + transform.position.x), (tz + transform.position.y), (tz + transform.position.z));
 			offsetNoise = (offsetNoise * noiseAmplitude);
 			transform.position = (initPosition + offsetNoise);
 		}

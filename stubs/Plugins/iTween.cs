@@ -34,7 +34,7 @@ public class iTween : MonoBehaviour
         return args.ContainsKey(key) ? System.Convert.ToSingle(args[key]) : otherwise;
     }
 
-    public override void Update()
+    void Update()
     {
         if ((elapsed += Time.deltaTime) < delay) return;
         float f = duration > 0 ? Mathf.Clamp01((elapsed - delay) / duration) : 1;

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (not Unity's code): vectors, rotations and the maths helpers, with Unity's conventions.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -93,6 +94,7 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180;
+        public const float Infinity = float.PositiveInfinity;
         public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static float Abs(float f) { return Math.Abs(f); }
@@ -101,6 +103,7 @@ namespace UnityEngine
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+        public static int Max(params int[] values) { return values.Length == 0 ? 0 : values.Max(); }
         public static float Clamp01(float f) { return Math.Max(0, Math.Min(1, f)); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float SmoothStep(float from, float to, float t)

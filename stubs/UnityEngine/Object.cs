@@ -52,6 +52,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         public string tag = "Untagged";
+        public int layer;
         public bool active = true;
         public Transform transform;
         public Animation animation { get { return GetComponent<Animation>(); } }
@@ -157,11 +158,6 @@ namespace UnityEngine
     {
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         internal bool started;
-
-        public virtual void Start() { }
-        public virtual void Update() { }
-        public virtual void OnTriggerEnter(Collider other) { }
-        public virtual void OnTriggerExit(Collider other) { }
 
         public void StartCoroutine(IEnumerator routine) { Player.StartCoroutine(this, routine); }
 

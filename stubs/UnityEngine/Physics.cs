@@ -96,12 +96,13 @@ namespace UnityEngine
             return amin.x < bmax.x && bmin.x < amax.x && amin.y < bmax.y && bmin.y < amax.y && amin.z < bmax.z && bmin.z < amax.z;
         }
 
-        // The nearest collider on the ray, triggers included.
-        public static bool Raycast(Ray ray, out RaycastHit hit, float distance)
+        // The nearest collider on the ray, triggers included, among the layers in the mask.
+        public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask = -1)
         {
             hit = new RaycastHit { distance = distance };
             foreach (var c in Colliders())
             {
+                if ((layerMask & 1 << c.gameObject.layer) == 0) continue;
                 c.Bounds(out var min, out var max);
                 float near = 0, far = float.PositiveInfinity;
                 float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };

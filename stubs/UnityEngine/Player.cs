@@ -100,6 +100,8 @@ namespace UnityEngine
                 s.Message("OnGUI");
             }
             Input.lastButton = Input.mouseButton;
+            Input.lastKeys.Clear();
+            Input.lastKeys.UnionWith(Input.keys);
             if (pending.HasValue)
             {
                 int index = pending.Value;
@@ -167,11 +169,12 @@ namespace UnityEngine
         internal static bool lastButton;
         public static readonly List<Touch> touches = new List<Touch>();
         public static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> lastKeys = new HashSet<KeyCode>();
 
         public static bool GetMouseButton(int button) { return mouseButton; }
         public static bool GetMouseButtonDown(int button) { return mouseButton && !lastButton; }
         public static int touchCount { get { return touches.Count; } }
         public static Touch GetTouch(int index) { return touches[index]; }
-        public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !lastKeys.Contains(key); }
     }
 }

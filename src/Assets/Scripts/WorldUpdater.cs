@@ -199,7 +199,7 @@ public class WorldUpdater : MonoBehaviour {
 			}
 			
 			if (Application.platform == RuntimePlatform.Android) {
-				if (Input.GetKey(KeyCode.Escape) || Input.GetKey(KeyCode.Menu) || Input.GetKey(KeyCode.Home)) {
+				if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Menu) || Input.GetKeyDown(KeyCode.Home)) {
 					if (state == 0) {
 						AudioSource.PlayClipAtPoint(click_clip, transform.position);
 						Application.LoadLevel(0);
@@ -227,7 +227,7 @@ public class WorldUpdater : MonoBehaviour {
 					if (Input.GetTouch(i).phase == TouchPhase.Began) {
 						Ray ray = camera.ScreenPointToRay(Input.GetTouch(i).position);
 						int layerMask = 1 << 9 ;
-						if (Physics.Raycast(ray, out hit, layerMask)) {
+						if (Physics.Raycast(ray, out hit, Mathf.Infinity, layerMask)) {
 							hit.transform.SendMessage("OnMouseUp");
 						}
 					}
@@ -397,7 +397,7 @@ public class WorldUpdater : MonoBehaviour {
 						
 						if (!finish_done) {
 							if (LevelSelection.isLite) mobileIntegration.showAd();
-							PlayerPrefs.SetInt("LevelComplete_" + MainMenu.currentWorld + "_" + MainMenu.currentLevel, 1+stars);
+							PlayerPrefs.SetInt("LevelComplete_" + MainMenu.currentWorld + "_" + MainMenu.currentLevel, Mathf.Max(1+stars, PlayerPrefs.GetInt("LevelComplete_" + MainMenu.currentWorld + "_" + MainMenu.currentLevel, 0)));
 							PlayerPrefs.Save(); 
 							finish_done = true;
 						}
@@ -411,7 +411,7 @@ public class WorldUpdater : MonoBehaviour {
 								AudioSource.PlayClipAtPoint(click_clip, transform.position);
 								if (!finish_done) {
 									PlayerPrefs.SetInt("NumberSkipsLeft", skips_left-1);
-									PlayerPrefs.SetInt("LevelComplete_" + MainMenu.currentWorld + "_" + MainMenu.currentLevel, 1);
+									PlayerPrefs.SetInt("LevelComplete_" + MainMenu.currentWorld + "_" + MainMenu.currentLevel, Mathf.Max(1, PlayerPrefs.GetInt("LevelComplete_" + MainMenu.currentWorld + "_" + MainMenu.currentLevel, 0)));
 									PlayerPrefs.Save(); 
 									finish_done = true;
 								}

@@ -5,6 +5,12 @@ using UnityScript.Lang;
 [System.Serializable]
 public class Railway : MonoBehaviour {
 
+	public virtual void Start (){
+	}
+
+	public virtual void Update (){
+	}
+
 	public virtual void OnTriggerEnterNew (GameObject other){
 	}
 	

@@ -20,7 +20,7 @@ public class Railway_2x2_bifurc : Railway {
 	private int MODO_RECTA;
 	private int MODO_CURVA;
 	private int state;
-	private bool hay_tren;
+	private int hay_tren;
 	private bool animacion;
 	private HighlightPlane high;
 
@@ -98,7 +98,7 @@ public class Railway_2x2_bifurc : Railway {
 	
 	public override void OnTriggerEnterNew (GameObject other){
 		if ((other.tag == "trainpoint")) {
-			hay_tren = true;
+			hay_tren++;
 			animacion = true;
 			high.setDisabled ();
 			TrainWheelsMove wm;
@@ -134,7 +134,7 @@ public class Railway_2x2_bifurc : Railway {
 	
 	public override void OnTriggerExitNew (GameObject other){
 		if ((other.tag == "trainpoint")) {
-			hay_tren = false;
+			hay_tren--;
 			TrainWheelsMove wm;
 			wm = (TrainWheelsMove)other.GetComponent<TrainWheelsMove> ();
 			wm.setTipoVia (0, transform.rotation * Vector3.right, cx, cz, ang, false);
@@ -142,7 +142,7 @@ public class Railway_2x2_bifurc : Railway {
 	}
 	
 	public override void FixedUpdate (){
-		if ((animacion && !((((bool)transform.parent.animation.isPlaying) || ((bool)palanca.animation.isPlaying) || (hay_tren))))) {
+		if ((animacion && !((((bool)transform.parent.animation.isPlaying) || ((bool)palanca.animation.isPlaying) || (hay_tren > 0))))) {
 			high.setEnabled ();
 			animacion = false;
 		}
@@ -155,7 +155,7 @@ public class Railway_2x2_bifurc : Railway {
 
 	public override void changeState ()
 	{
-		if ((((bool)transform.parent.animation.isPlaying) || ((bool)palanca.animation.isPlaying) || (hay_tren))) {
+		if ((((bool)transform.parent.animation.isPlaying) || ((bool)palanca.animation.isPlaying) || (hay_tren > 0))) {
 			high.setError ();
 		} else {
 			WorldUpdater.num_clicks += (int)1;

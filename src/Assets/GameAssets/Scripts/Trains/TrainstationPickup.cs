@@ -43,7 +43,7 @@ public class TrainstationPickup : MonoBehaviour
         train = null;
         int color = 0;
         int position = 0;
-        passenger_queue = new GameObject[4, 3];
+        passenger_queue = new GameObject[4, Mathf.Max(num_passengers)];
         for (color = 0; color < num_passengers.Length; color++)
         {
             for (position = 0; position < num_passengers[color]; position++)

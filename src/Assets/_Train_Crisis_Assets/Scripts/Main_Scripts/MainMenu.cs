@@ -321,7 +321,7 @@ public class MainMenu : MonoBehaviour {
 	static private bool fistTime = true;
 	
 	public void Update() {
-		if (Application.platform == RuntimePlatform.Android && Input.GetKey(KeyCode.Escape)) {
+		if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape)) {
 			
 			if (download!=null) download.Dispose();
 			download = null;
@@ -1117,6 +1117,7 @@ public class MainMenu : MonoBehaviour {
 		
 		// Wait until the bundle has been downloaded!
 		yield return download;
+		if (download == null) yield break;
 		
 		if (download.error == null)	{
 			assetBundle[currentWorld] = download.assetBundle;

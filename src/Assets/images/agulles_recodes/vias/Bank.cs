@@ -14,6 +14,7 @@ public class Bank : MonoBehaviour {
 	
 	public int moneyLimit = 300;
 	private int moneyEarned;
+	private float moneyPending;
 	
 	public int trainColor = 1;
 	
@@ -58,7 +59,9 @@ public class Bank : MonoBehaviour {
 		if (train!=null && train.vel_act==0){
 			
 			if (moneyEarned<moneyLimit){
-				int dmoney = (int)Mathf.Floor(Time.deltaTime*100);
+				moneyPending += Time.deltaTime*100;
+				int dmoney = (int)Mathf.Floor(moneyPending);
+				moneyPending -= dmoney;
 				if ((dmoney+moneyEarned)>moneyLimit){ 
 					dmoney = moneyLimit-moneyEarned;
 				}
