@@ -35,8 +35,8 @@ public class Railway_2x2_bifurc : Railway {
 		high = (HighlightPlane)transform.parent.parent.transform.Find ("hilight_plane").GetComponent<HighlightPlane> ();
 		GameObject go = null;
 		if ((tipo_bifurcacion == 1)) {
-			cx = transform.position.x - 7.5f * Mathf.Cos (-ang + 0.7853981633974483f + 3.1415926535897931f);
-			cz = transform.position.z - 7.5f * Mathf.Sin (-ang + 0.7853981633974483f + 3.1415926535897931f);
+			cx = transform.position.x - 7.5f * Mathf.Cos (-ang + 0.7853981633974483f + Mathf.PI);
+			cz = transform.position.z - 7.5f * Mathf.Sin (-ang + 0.7853981633974483f + Mathf.PI);
 		} else {
 			if ((tipo_bifurcacion == 2)) {
 				cx = transform.position.x - 7.5f * Mathf.Cos (-ang + 0.7853981633974483f - 1.5707963267948966f);
@@ -49,10 +49,10 @@ public class Railway_2x2_bifurc : Railway {
 					cz2 = cz - 7.5f * Mathf.Sin (-ang + 0.7853981633974483f + 1.5707963267948966f);
 					cx = transform.position.x + (0.34132f * Mathf.Sin (ang) - 0.154f * Mathf.Cos (ang));
 					cz = transform.position.z + (0.34132f * Mathf.Cos (ang) + 0.154f * Mathf.Sin (ang));
-					cx1 = cx - 7.5f * Mathf.Cos (-ang + 0.7853981633974483f + 3.1415926535897931f);
-					cz1 = cz - 7.5f * Mathf.Sin (-ang + 0.7853981633974483f + 3.1415926535897931f);
+					cx1 = cx - 7.5f * Mathf.Cos (-ang + 0.7853981633974483f + Mathf.PI);
+					cz1 = cz - 7.5f * Mathf.Sin (-ang + 0.7853981633974483f + Mathf.PI);
 					ang1 = ang;
-					ang2 = ang + 3.1415926535897931f;
+					ang2 = ang + Mathf.PI;
 				}
 			}
 		}
@@ -123,8 +123,8 @@ public class Railway_2x2_bifurc : Railway {
 						x = cx - Mathf.Cos (-ang) * 5 - 7.85f * Mathf.Sin (ang);
 						y = cz - Mathf.Sin (-ang) * 5 - 7.85f * Mathf.Cos (ang);
 					} else {
-						x = cx - Mathf.Cos (3.1415926535897931f - ang) * 5 - 7.85f * Mathf.Sin (ang);
-						y = cz - Mathf.Sin (3.1415926535897931f - ang) * 5 - 7.85f * Mathf.Cos (ang);
+						x = cx - Mathf.Cos (Mathf.PI - ang) * 5 - 7.85f * Mathf.Sin (ang);
+						y = cz - Mathf.Sin (Mathf.PI - ang) * 5 - 7.85f * Mathf.Cos (ang);
 					}
 					wm.setTipoVia (4, transform.rotation * Vector3.right, x, y, ang, false);
 				}

@@ -11,8 +11,8 @@ public class Railway_2x2_curve : Railway {
 	public override void Start ()
 	{
 		ang = transform.rotation.ToEulerAngles ().y;
-		cx = transform.position.x - 7.5f * Mathf.Cos (-ang + 0.7853981633974483f + 3.1415926535897931f);
-		cz = transform.position.z - 7.5f * Mathf.Sin (-ang + 0.7853981633974483f + 3.1415926535897931f);
+		cx = transform.position.x - 7.5f * Mathf.Cos (-ang + 0.7853981633974483f + Mathf.PI);
+		cz = transform.position.z - 7.5f * Mathf.Sin (-ang + 0.7853981633974483f + Mathf.PI);
 		int x = (int)Mathf.Round (((float)(transform.position.x - 2.5f) / 5));
 		int z = (int)Mathf.Round (((float)(transform.position.z - 2.5f) / 5));
 		ViasIndex.getInstance ().addViaIndex (x, z, (Railway)this);

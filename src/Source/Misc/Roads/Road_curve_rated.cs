@@ -15,7 +15,7 @@ public class Road_curve : Road {
 		cz = (transform.position.z - 10 * Mathf.Sin (-ang + ((float)0.7853981633974483 - 1.5707963267948966f)));
 		int x = (int)Mathf.Round (((float)(transform.position.x - 2.5f) / 5));
 		int z = (int)Mathf.Round (((float)(transform.position.z - 2.5f) / 5));
-		iang = (int)Mathf.Round ((ang * 2 / 3.1415926535897931f));
+		iang = (int)Mathf.Round ((ang * 2 / Mathf.PI));
 		if ((iang == 0)) {
 			ViasIndex.getInstance ().addRoadIndex (x, z, (Road)this);
 			ViasIndex.getInstance ().addRoadIndex ((x + 1), z, (Road)this);

@@ -121,8 +121,8 @@ public class TrainWheelsMove : MonoBehaviour
             {
                 angle = 1.57079637f - angle;
             }
-            result.x = cx + radius * Mathf.Cos(angle + 3.14159274f - ang);
-            result.y = cz + radius * Mathf.Sin(angle + 3.14159274f - ang);
+            result.x = cx + radius * Mathf.Cos(angle + Mathf.PI - ang);
+            result.y = cz + radius * Mathf.Sin(angle + Mathf.PI - ang);
         }
         else if (tipo_via == 6)
         {
@@ -132,8 +132,8 @@ public class TrainWheelsMove : MonoBehaviour
             {
                 angle = 1.57079637f - angle;
             }
-            result.x = cx + radius * Mathf.Cos(angle + 3.14159274f - ang + 1.57079637f);
-            result.y = cz + radius * Mathf.Sin(angle + 3.14159274f - ang + 1.57079637f);
+            result.x = cx + radius * Mathf.Cos(angle + Mathf.PI - ang + 1.57079637f);
+            result.y = cz + radius * Mathf.Sin(angle + Mathf.PI - ang + 1.57079637f);
         }
     }
 
@@ -208,7 +208,7 @@ public class TrainWheelsMove : MonoBehaviour
         float angWheel = 0f;
         if (tipo_via == 1 || tipo_via == 3 || tipo_via == 4)
         {
-            ang %= 3.14159274f;
+            ang %= Mathf.PI;
             if (!(ang >= 0.2f))
             {
                 ang = 0f;
@@ -260,8 +260,8 @@ public class TrainWheelsMove : MonoBehaviour
         }
         else if (tipo_via == 2)
         {
-            startX = cx + radius * Mathf.Cos(3.14159274f - ang);
-            startZ = cz + radius * Mathf.Sin(3.14159274f - ang);
+            startX = cx + radius * Mathf.Cos(Mathf.PI - ang);
+            startZ = cz + radius * Mathf.Sin(Mathf.PI - ang);
             endX = cx + radius * Mathf.Cos(4.71238899f - ang);
             endZ = cz + radius * Mathf.Sin(4.71238899f - ang);
             angStart = Mathf.Atan2(startZ - cz, startX - cx);
@@ -294,13 +294,13 @@ public class TrainWheelsMove : MonoBehaviour
             {
                 angWheel = 1.57079637f - angWheel;
             }
-            nextx = cx + radius * Mathf.Cos(angWheel + 3.14159274f - ang);
-            nextz = cz + radius * Mathf.Sin(angWheel + 3.14159274f - ang);
+            nextx = cx + radius * Mathf.Cos(angWheel + Mathf.PI - ang);
+            nextz = cz + radius * Mathf.Sin(angWheel + Mathf.PI - ang);
         }
         else if (tipo_via == 6)
         {
-            startX = cx + radius * Mathf.Cos(3.14159274f - ang + 1.57079637f);
-            startZ = cz + radius * Mathf.Sin(3.14159274f - ang + 1.57079637f);
+            startX = cx + radius * Mathf.Cos(Mathf.PI - ang + 1.57079637f);
+            startZ = cz + radius * Mathf.Sin(Mathf.PI - ang + 1.57079637f);
             endX = cx + radius * Mathf.Cos(4.71238899f - ang + 1.57079637f);
             endZ = cz + radius * Mathf.Sin(4.71238899f - ang + 1.57079637f);
             angStart = Mathf.Atan2(startZ - cz, startX - cx);
@@ -333,8 +333,8 @@ public class TrainWheelsMove : MonoBehaviour
             {
                 angWheel = 1.57079637f - angWheel;
             }
-            nextx = cx + radius * Mathf.Cos(angWheel + 3.14159274f - ang + 1.57079637f);
-            nextz = cz + radius * Mathf.Sin(angWheel + 3.14159274f - ang + 1.57079637f);
+            nextx = cx + radius * Mathf.Cos(angWheel + Mathf.PI - ang + 1.57079637f);
+            nextz = cz + radius * Mathf.Sin(angWheel + Mathf.PI - ang + 1.57079637f);
         }
     }
 
