@@ -8,7 +8,7 @@ public class PlayAudioOnTrain : MonoBehaviour {
 	{
 		if (other.tag == "Player") {
 			TrainMovement movementscript;
-			movementscript = (TrainMovement)other.GetComponent<TrainMovement> ();
+			movementscript = other.GetComponent<TrainMovement> ();
 			if (!(movementscript.is_wagon)) {
 				audio.Play ();
 			}

@@ -34,9 +34,9 @@ public class NoiseMovement : MonoBehaviour {
 		usedNoiseInPositionInLastFrame = useNoiseInPosition;
 		if (useNoiseInPosition) {
 			Vector3 offsetNoise = new Vector3 ();
-			float tx = ((Time.time * noiseOscillationSpeed) * (float)0.1365143);
-			float ty = ((Time.time * noiseOscillationSpeed) * (float)1.21688);
-			float tz = ((Time.time * noiseOscillationSpeed) * (float)2.5564);
+			float tx = ((Time.time * noiseOscillationSpeed) * 0.1365143f);
+			float ty = ((Time.time * noiseOscillationSpeed) * 1.21688f);
+			float tz = ((Time.time * noiseOscillationSpeed) * 2.5564f);
 			offsetNoise.x = noise.Noise ((tx + transform.position.x), (tx + transform.position.y), (tx + transform.position.z));
 			offsetNoise.y = noise.Noise ((ty + transform.position.x), (ty + transform.position.y), (ty + transform.position.z));
 			offsetNoise.z = noise.Noise ((tz + transform.position.x), (tz + transform.position.y), (tz + transform.position.z));
@@ -48,7 +48,7 @@ public class NoiseMovement : MonoBehaviour {
 	public virtual void StartNoise (bool value){
 		useNoiseInPosition = value;
 		if (useNoiseInPosition) {
-			timeNoise = (int)1;
+			timeNoise = 1;
 		}
 	}
 }

@@ -10,9 +10,9 @@ public class Railway_1x1_cross : Railway {
 	{
 		int x;
 		int z;
-		x = (int)Mathf.Round (((float)transform.position.x / 5f));
-		z = (int)Mathf.Round (((float)transform.position.z / 5f));
-		ViasIndex.getInstance ().addViaIndex (x, z, (Railway)this);
+		x = (int)Mathf.Round ((transform.position.x / 5f));
+		z = (int)Mathf.Round ((transform.position.z / 5f));
+		ViasIndex.getInstance ().addViaIndex (x, z, this);
 	}
 	
 	public override void Update (){
@@ -21,7 +21,7 @@ public class Railway_1x1_cross : Railway {
 	public override void OnTriggerEnterNew (GameObject other){
 		if (other.tag == "trainpoint") {
 			TrainWheelsMove wm;
-			wm = (TrainWheelsMove)other.GetComponent<TrainWheelsMove> ();
+			wm = other.GetComponent<TrainWheelsMove> ();
 			wm.setTipoVia (3, transform.rotation * Vector3.right, transform.position.x, transform.position.z, transform.rotation.ToEulerAngles ().y, false);
 		}
 	}
@@ -29,7 +29,7 @@ public class Railway_1x1_cross : Railway {
 	public override void OnTriggerExitNew (GameObject other){
 		if (other.tag == "trainpoint") {
 			TrainWheelsMove wm;
-			wm = (TrainWheelsMove)other.GetComponent<TrainWheelsMove> ();
+			wm = other.GetComponent<TrainWheelsMove> ();
 			wm.setTipoVia (0, transform.rotation * Vector3.right, transform.position.x, transform.position.z, transform.rotation.ToEulerAngles ().y, false);
 		}
 	}

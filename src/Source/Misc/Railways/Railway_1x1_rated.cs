@@ -16,9 +16,9 @@ public class Railway_1x1 : Railway {
 	
 	public override void Start (){
 		currentTrainWheel = null;
-		int x = (int)Mathf.Round ((float)transform.position.x / 5);
-		int z = (int)Mathf.Round ((float)transform.position.z / 5);
-		ViasIndex.getInstance ().addViaIndex (x, z, (Railway)this);
+		int x = (int)Mathf.Round (transform.position.x / 5);
+		int z = (int)Mathf.Round (transform.position.z / 5);
+		ViasIndex.getInstance ().addViaIndex (x, z, this);
 	}
 
 	public override void setSemaforo (Semaforo s)
@@ -33,7 +33,7 @@ public class Railway_1x1 : Railway {
 	public override void OnTriggerEnterNew (GameObject other){
 		if ((other.tag == "trainpoint")) {
 			TrainWheelsMove wm;
-			wm = (TrainWheelsMove)other.GetComponent<TrainWheelsMove> ();
+			wm = other.GetComponent<TrainWheelsMove> ();
 			wm.setTipoVia (1, transform.rotation * Vector3.right, transform.position.x, transform.position.z, transform.rotation.ToEulerAngles ().y, frenando);
 			wm.setFrenadoVelocidad (velocidadFrenado);
 			wm.color_via = color;
@@ -43,8 +43,8 @@ public class Railway_1x1 : Railway {
 					wm.is_rocks = true;
 				}
 			}
-			if ((wm.tipo_rueda == (int)0)) {
-				currentTrainWheel = (TrainWheelsMove)wm;
+			if ((wm.tipo_rueda == 0)) {
+				currentTrainWheel = wm;
 			}
 		}
 	}
@@ -52,10 +52,10 @@ public class Railway_1x1 : Railway {
 	public override void OnTriggerExitNew (GameObject other){
 		if ((other.tag == "trainpoint")) {
 			TrainWheelsMove wm;
-			wm = (TrainWheelsMove)other.GetComponent<TrainWheelsMove> ();
+			wm = other.GetComponent<TrainWheelsMove> ();
 			wm.setTipoVia (0, transform.rotation * Vector3.right, transform.position.x, transform.position.z, transform.rotation.ToEulerAngles ().y, frenando);
 			wm.color_via = 0;
-			if ((wm.tipo_rueda == (int)0)) {
+			if ((wm.tipo_rueda == 0)) {
 				currentTrainWheel = null;
 			}
 		}

@@ -32,7 +32,7 @@ public class Railway_2x2_bifurc : Railway {
 	
 	public override void Start (){
 		ang = transform.rotation.ToEulerAngles ().y;
-		high = (HighlightPlane)transform.parent.parent.transform.Find ("hilight_plane").GetComponent<HighlightPlane> ();
+		high = transform.parent.parent.transform.Find ("hilight_plane").GetComponent<HighlightPlane> ();
 		GameObject go = null;
 		if ((tipo_bifurcacion == 1)) {
 			cx = transform.position.x - 7.5f * Mathf.Cos (-ang + 0.7853981633974483f + Mathf.PI);
@@ -64,31 +64,31 @@ public class Railway_2x2_bifurc : Railway {
 			transform.Find ("railways_bifurc_a_01").renderer.active = false;
 			transform.Find ("railways_bifurc_b_01").renderer.active = true;
 		}
-		int x = (int)Mathf.Round (((float)(transform.position.x - 2.5f) / 5));
-		int z = (int)Mathf.Round (((float)(transform.position.z - 2.5f) / 5));
+		int x = (int)Mathf.Round (((transform.position.x - 2.5f) / 5));
+		int z = (int)Mathf.Round (((transform.position.z - 2.5f) / 5));
 		float nang = (ang / 1.5707963267948966f);
 		int ni = (int)nang;
 		ni = (ni % 4);
-		ViasIndex.getInstance ().addViaIndex (x, z, (Railway)this);
-		ViasIndex.getInstance ().addViaIndex ((x + 1), z, (Railway)this);
-		ViasIndex.getInstance ().addViaIndex ((x + 1), (z + 1), (Railway)this);
-		ViasIndex.getInstance ().addViaIndex (x, (z + 1), (Railway)this);
+		ViasIndex.getInstance ().addViaIndex (x, z, this);
+		ViasIndex.getInstance ().addViaIndex ((x + 1), z, this);
+		ViasIndex.getInstance ().addViaIndex ((x + 1), (z + 1), this);
+		ViasIndex.getInstance ().addViaIndex (x, (z + 1), this);
 		if ((tipo_bifurcacion == 3)) {
 			if ((ni == 0)) {
-				ViasIndex.getInstance ().addViaIndex (x, (z - 1), (Railway)this);
-				ViasIndex.getInstance ().addViaIndex ((x + 1), (z - 1), (Railway)this);
+				ViasIndex.getInstance ().addViaIndex (x, (z - 1), this);
+				ViasIndex.getInstance ().addViaIndex ((x + 1), (z - 1), this);
 			} else {
 				if ((ni == 1)) {
-					ViasIndex.getInstance ().addViaIndex ((x - 1), z, (Railway)this);
-					ViasIndex.getInstance ().addViaIndex ((x - 1), (z + 1), (Railway)this);
+					ViasIndex.getInstance ().addViaIndex ((x - 1), z, this);
+					ViasIndex.getInstance ().addViaIndex ((x - 1), (z + 1), this);
 				} else {
 					if ((ni == 2)) {
-						ViasIndex.getInstance ().addViaIndex (x, (z + 2), (Railway)this);
-						ViasIndex.getInstance ().addViaIndex ((x + 1), (z + 2), (Railway)this);
+						ViasIndex.getInstance ().addViaIndex (x, (z + 2), this);
+						ViasIndex.getInstance ().addViaIndex ((x + 1), (z + 2), this);
 					} else {
 						if ((ni == 3)) {
-							ViasIndex.getInstance ().addViaIndex ((x + 2), z, (Railway)this);
-							ViasIndex.getInstance ().addViaIndex ((x + 2), (z + 1), (Railway)this);
+							ViasIndex.getInstance ().addViaIndex ((x + 2), z, this);
+							ViasIndex.getInstance ().addViaIndex ((x + 2), (z + 1), this);
 						}
 					}
 				}
@@ -102,7 +102,7 @@ public class Railway_2x2_bifurc : Railway {
 			animacion = true;
 			high.setDisabled ();
 			TrainWheelsMove wm;
-			wm = (TrainWheelsMove)other.GetComponent<TrainWheelsMove> ();
+			wm = other.GetComponent<TrainWheelsMove> ();
 			if ((tipo_bifurcacion == 3)) {
 				if ((this.state == this.MODO_CURVA)) {
 					wm.setTipoVia (2, transform.rotation * Vector3.right, cx1, cz1, ang1, false);
@@ -136,13 +136,13 @@ public class Railway_2x2_bifurc : Railway {
 		if ((other.tag == "trainpoint")) {
 			hay_tren--;
 			TrainWheelsMove wm;
-			wm = (TrainWheelsMove)other.GetComponent<TrainWheelsMove> ();
+			wm = other.GetComponent<TrainWheelsMove> ();
 			wm.setTipoVia (0, transform.rotation * Vector3.right, cx, cz, ang, false);
 		}
 	}
 	
 	public override void FixedUpdate (){
-		if ((animacion && !((((bool)transform.parent.animation.isPlaying) || ((bool)palanca.animation.isPlaying) || (hay_tren > 0))))) {
+		if ((animacion && !(((transform.parent.animation.isPlaying) || (palanca.animation.isPlaying) || (hay_tren > 0))))) {
 			high.setEnabled ();
 			animacion = false;
 		}
@@ -155,10 +155,10 @@ public class Railway_2x2_bifurc : Railway {
 
 	public override void changeState ()
 	{
-		if ((((bool)transform.parent.animation.isPlaying) || ((bool)palanca.animation.isPlaying) || (hay_tren > 0))) {
+		if (((transform.parent.animation.isPlaying) || (palanca.animation.isPlaying) || (hay_tren > 0))) {
 			high.setError ();
 		} else {
-			WorldUpdater.num_clicks += (int)1;
+			WorldUpdater.num_clicks += 1;
 			high.setClick ();
 			animacion = true;
 			int estado = 0;

@@ -17,17 +17,17 @@ public class Road_01 : Road {
 	{
 		currentTrainWheel1 = null;
 		currentTrainWheel2 = null;
-		int x = (int)Mathf.Round (((float)(transform.position.x - 2.5f) / 5));
-		int z = (int)Mathf.Round (((float)(transform.position.z - 2.5f) / 5));
-		ViasIndex.getInstance ().addRoadIndex (x, z, (Road)this);
-		ViasIndex.getInstance ().addRoadIndex ((x + 1), z, (Road)this);
-		ViasIndex.getInstance ().addRoadIndex ((x + 1), (z + 1), (Road)this);
-		ViasIndex.getInstance ().addRoadIndex (x, (z + 1), (Road)this);
+		int x = (int)Mathf.Round (((transform.position.x - 2.5f) / 5));
+		int z = (int)Mathf.Round (((transform.position.z - 2.5f) / 5));
+		ViasIndex.getInstance ().addRoadIndex (x, z, this);
+		ViasIndex.getInstance ().addRoadIndex ((x + 1), z, this);
+		ViasIndex.getInstance ().addRoadIndex ((x + 1), (z + 1), this);
+		ViasIndex.getInstance ().addRoadIndex (x, (z + 1), this);
 	}
 	
 	public override void setSemaforo (Semaforo s)
 	{
-		semaf = (Semaforo)s;
+		semaf = s;
 		is_semaforo = true;
 	}
 	
@@ -39,14 +39,14 @@ public class Road_01 : Road {
 	public override void OnTriggerEnterNew (GameObject other){
 		if ((other.tag == "trainpoint")) {
 			CarWheelsMove wm;
-			wm = (CarWheelsMove)other.GetComponent<CarWheelsMove> ();
+			wm = other.GetComponent<CarWheelsMove> ();
 			wm.setTipoVia (1, transform.rotation * Vector3.right, transform.position.x, transform.position.z, transform.rotation.ToEulerAngles ().y, frenando);
 			wm.setFrenadoVelocidad (velocidadFrenado);
 			wm.color_via = color;
 			if (is_semaforo) {
 				wm.is_semaf = true;
 			}
-			if ((wm.tipo_rueda == (int)0)) {
+			if ((wm.tipo_rueda == 0)) {
 				if (currentTrainWheel1) {
 					currentTrainWheel2 = wm;
 				} else {
@@ -59,10 +59,10 @@ public class Road_01 : Road {
 	public override void OnTriggerExitNew (GameObject other){
 		if ((other.tag == "trainpoint")) {
 			CarWheelsMove wm;
-			wm = (CarWheelsMove)other.GetComponent<CarWheelsMove> ();
+			wm = other.GetComponent<CarWheelsMove> ();
 			wm.setTipoVia (0, transform.rotation * Vector3.right, transform.position.x, transform.position.z, transform.rotation.ToEulerAngles ().y, frenando);
 			wm.color_via = 0;
-			if ((wm.tipo_rueda == (int)0)) {
+			if ((wm.tipo_rueda == 0)) {
 				if (currentTrainWheel1 && currentTrainWheel1 == wm) {
 					currentTrainWheel1 = null;
 				} else {

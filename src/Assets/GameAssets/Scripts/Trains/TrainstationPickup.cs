@@ -36,7 +36,7 @@ public class TrainstationPickup : MonoBehaviour
         foreach (Transform via in vias)
         {
             Railway_1x1 railway_1x = null;
-            railway_1x = ((Railway_1x1) via.GetComponent<Railway_1x1>());
+            railway_1x = via.GetComponent<Railway_1x1>();
             railway_1x.setSemaforo(null);
             railway_1x.setFrenando(false);
         }
@@ -127,7 +127,7 @@ public class TrainstationPickup : MonoBehaviour
         foreach (Transform via in vias)
         {
             Railway_1x1 railway_1x = null;
-            railway_1x = ((Railway_1x1) via.GetComponent<Railway_1x1>());
+            railway_1x = via.GetComponent<Railway_1x1>();
             railway_1x.setFrenando(fr);
         }
     }
