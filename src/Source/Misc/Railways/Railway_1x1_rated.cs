@@ -80,8 +80,7 @@ public class Railway_1x1 : Railway {
 	public override TrainMovement getTrain ()
 	{
 		if (currentTrainWheel != null) {
-			TrainMovement tm = currentTrainWheel.transform.parent.GetComponent<TrainMovement>();
-			return tm;
+			return currentTrainWheel.transform.parent.GetComponent<TrainMovement>();
 		}
 		return null;
 	}

@@ -33,7 +33,6 @@ public class Railway_2x2_bifurc : Railway {
 	public override void Start (){
 		ang = transform.rotation.ToEulerAngles ().y;
 		high = transform.parent.parent.transform.Find ("hilight_plane").GetComponent<HighlightPlane> ();
-		GameObject go = null;
 		if ((tipo_bifurcacion == 1)) {
 			cx = transform.position.x - 7.5f * Mathf.Cos (-ang + 0.7853981633974483f + Mathf.PI);
 			cz = transform.position.z - 7.5f * Mathf.Sin (-ang + 0.7853981633974483f + Mathf.PI);

@@ -96,13 +96,10 @@ public class Road_01 : Road {
 
 	public override CarMovement getTrain ()
 	{
-		CarMovement tm = null;
 		if (currentTrainWheel1 != null) {
-			tm = currentTrainWheel1.transform.parent.GetComponent<CarMovement>();
-			return tm;
+			return currentTrainWheel1.transform.parent.GetComponent<CarMovement>();
 		} else if (currentTrainWheel2 != null) {
-			tm = currentTrainWheel2.transform.parent.GetComponent<CarMovement>();
-			return tm;
+			return currentTrainWheel2.transform.parent.GetComponent<CarMovement>();
 		}
 		return null;
 	}

@@ -35,8 +35,7 @@ public class TrainstationPickup : MonoBehaviour
         }
         foreach (Transform via in vias)
         {
-            Railway_1x1 railway_1x = null;
-            railway_1x = via.GetComponent<Railway_1x1>();
+            Railway_1x1 railway_1x = via.GetComponent<Railway_1x1>();
             railway_1x.setSemaforo(null);
             railway_1x.setFrenando(false);
         }
@@ -126,8 +125,7 @@ public class TrainstationPickup : MonoBehaviour
     {
         foreach (Transform via in vias)
         {
-            Railway_1x1 railway_1x = null;
-            railway_1x = via.GetComponent<Railway_1x1>();
+            Railway_1x1 railway_1x = via.GetComponent<Railway_1x1>();
             railway_1x.setFrenando(fr);
         }
     }

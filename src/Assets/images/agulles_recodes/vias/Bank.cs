@@ -38,7 +38,6 @@ public class Bank : MonoBehaviour {
 		Railway_1x1 rail_read;
         foreach (Transform via in vias)
         {
-			rail_read = null;
 			rail_read = via.GetComponent<Railway_1x1>();
 			rail_read.setSemaforo(null);
 			rail_read.setFrenando(false);
@@ -90,7 +89,6 @@ public class Bank : MonoBehaviour {
 		Railway_1x1 rail_read;
         foreach (Transform via in vias)
         {
-			rail_read = null;
 			rail_read = via.GetComponent<Railway_1x1>();
 			rail_read.setFrenando(fr);
         }
