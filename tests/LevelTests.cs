@@ -1,7 +1,7 @@
 using Xunit;
 using static Game;
 
-// A level's jobs, played in the levels of the first era as the start builds them.
+// What a level does, played in the levels of the first era as the start builds them.
 public class LevelTests
 {
     const string Station = "click 339 240\n", Signal = "click 522 301\n", Bank = "click 254 204\n", Rocks = "click 436 204\n", Barrier = "click 509 131\n";

@@ -3,7 +3,7 @@ using System.IO;
 using Xunit;
 using static Game;
 
-// The main menu's jobs, played from scene 0.
+// What the main menu does, played from scene 0.
 public class MenuTests
 {
     [Fact]
